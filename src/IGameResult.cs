@@ -1,0 +1,9 @@
+using Engine;
+
+namespace Collapsing
+{
+    public interface IGameResult
+    {
+        Resource BetResource { get; }
+    }
+}
