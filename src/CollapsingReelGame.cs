@@ -415,6 +415,7 @@ namespace Collapsing
                 //Place a empty node in the selected op results so that it has a no-operation visual and junker list.
                 var deadspinNode = new GridOperationNode(PayoutScalar, OperationLimiter, Rand);
                 deadspinNode.Grid = DefaultGrid.Clone(false);
+                deadspinNode.Grid.Buffs = state.Buffs.Clone();
                 deadspinNode.BuildSymbolColumnsFromGrid();
 
                 finalResultSet.Add(deadspinNode);

@@ -71,7 +71,7 @@ namespace Collapsing
             string results = "";
             foreach (var queue in OperationGraphResults)
             {
-                results = $"{results}, {queue.ToString()}";
+                results = $"{results}, [{string.Join(" |", queue)} ]";
             }
 
             return results;

@@ -90,7 +90,7 @@ namespace Collapsing
             string final = "";
             
             foreach (Point p in WinningSymbols)
-                final = string.Format("{0}, {1}", final, p.X, p.Y);
+                final = string.Format("{0}, ({1}, {2})", final, p.X, p.Y);
             
             return final;
         }

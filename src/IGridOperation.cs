@@ -5,6 +5,10 @@ namespace Collapsing
 {
     public interface IGridOperation
     {
+        int Weight { get; }
+        List<ICondition<List<GridOperationNode>>> Conditions { get; }
+        LCG Rand { get; set; }
+        List<WeightedSymbolConfig> WeightedSymbols { get; set; }
         string BetResource { get; }
         List<ResourceModifier> ResourceGrant { get; }
         List<Symbol> GetMatches(Grid grid);

@@ -3,7 +3,7 @@ using Engine;
 
 namespace Collapsing {
     /// <summary>
-    /// A payout multiplier range with a weight; the weight has no setter here, so it stays 0.
+    /// A payout multiplier range with a weight.
     /// </summary>
     public class Payout {
         double minMultiplier = 0;
@@ -35,6 +35,9 @@ namespace Collapsing {
         public int Weight {
             get {
                 return weight;
+            }
+            set {
+                weight = value;
             }
         }
 

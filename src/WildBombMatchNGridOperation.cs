@@ -35,7 +35,7 @@ namespace Collapsing
                 return false;
             }
 
-            SymbolConfig selectedSymbolConfig = SelectSymbolConfigForMatchOperation();
+            WeightedSymbolConfig selectedSymbolConfig = SelectSymbolConfigForMatchOperation();
             Symbol startingSymbol = null;
             List<Symbol> selectedSymbols = null;
             if (!TryGetMatchingSymbols(grid, selectedSymbolConfig, out startingSymbol, out selectedSymbols))
