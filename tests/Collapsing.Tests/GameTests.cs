@@ -23,7 +23,7 @@ namespace Collapsing.Tests
                 Payout band;
                 var result = Spins.Spin(game, state, user, out band);
                 var won = Spins.CreditsWon(result);
-                Assert.True(won == 0 || (won >= band.MinMultiplier - 1e-9 && won <= band.MaxMultiplier + 1e-9), $"{won} outside {band}");
+                Spins.AssertPaysInBand(won, band);
                 Assert.Equal(before - 2 + 2 * won, user.Credits, 9);
                 Assert.Equal(Spins.Operations(result).Sum(o => o.Result.Payout), won, 9);
                 Assert.Empty(Replay.MatchedCells(Replay.Run(result, 6, 5, 3), 3));

@@ -64,7 +64,8 @@ namespace Collapsing.Tests
         }
 
         /// <summary>
-        /// Spins until a result meets the condition, and fails after a hundred spins.
+        /// Spins until a result meets the condition, and fails after a hundred spins. Every spin
+        /// pays inside its band or is a dead spin.
         /// </summary>
         public static CollapsingReelGameResult SpinUntil(CollapsingReelGame game, MachineState state, System.Func<CollapsingReelGameResult, bool> condition)
         {
@@ -73,6 +74,7 @@ namespace Collapsing.Tests
             {
                 Payout band;
                 var result = Spin(game, state, user, out band);
+                AssertPaysInBand(CreditsWon(result), band);
                 if (condition(result))
                 {
                     return result;
@@ -85,6 +87,14 @@ namespace Collapsing.Tests
         public static IEnumerable<GridOperationWithResults> Operations(CollapsingReelGameResult result)
         {
             return result.OperationGraphResults.SelectMany(step => step);
+        }
+
+        /// <summary>
+        /// A spin pays inside the band it picked, or nothing when its search failed.
+        /// </summary>
+        public static void AssertPaysInBand(double won, Payout band)
+        {
+            Xunit.Assert.True(won == 0 || (won >= band.MinMultiplier - 1e-9 && won <= band.MaxMultiplier + 1e-9), $"{won} outside {band}");
         }
 
         public static double CreditsWon(CollapsingReelGameResult result)
