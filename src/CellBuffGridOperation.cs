@@ -13,7 +13,7 @@ namespace Collapsing
             BuffConfig = config;
         }
 
-        public CellBuffOperationConfig BuffConfig { get; private set; }
+        private CellBuffOperationConfig BuffConfig { get; set; }
 
         public override bool TryApplyToGrid(double remainingPayout, double maxNegative, IPayoutScalar scalar, Grid grid, out GridOperationResult result)
         {

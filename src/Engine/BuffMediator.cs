@@ -18,7 +18,7 @@ namespace Engine
         /// <summary>
         /// Puts the buff on its cell, in place of any buff already there.
         /// </summary>
-        public void Add(CellBuff buff)
+        internal void Add(CellBuff buff)
         {
             Buffs.RemoveAll(b => b.Position.Equals(buff.Position));
             Buffs.Add(buff);
