@@ -27,10 +27,5 @@ namespace Engine
         {
             return other != null && Name == other.Name;
         }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 }
