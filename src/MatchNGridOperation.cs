@@ -276,9 +276,9 @@ namespace Collapsing
                     }
                 }
 
-                possible = newPossible.Where((c) => !dirty.Contains(c)).ToList();
+                var nextPossible = newPossible.Where((c) => !dirty.Contains(c)).ToList();
 
-                if (!Walk(possible, progress, new List<Symbol>(dirty), grid, count, startPoint, symbol))
+                if (!Walk(nextPossible, progress, new List<Symbol>(dirty), grid, count, startPoint, symbol))
                 {
                     progress.Pop();
                     dirty.Remove(selected);

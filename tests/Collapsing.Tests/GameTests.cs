@@ -31,6 +31,13 @@ namespace Collapsing.Tests
             }
 
             Assert.True(cascades > 0, "no spin cascaded");
+
+            var longer = Spins.Game(Spins.Config(7, new GridOperationConfig {Name = "Match", Length = 4, Weight = 1, ResourceGrant = Spins.Credits()}));
+            state = new MachineState();
+            for (var i = 0; i < 20; i++)
+            {
+                Replay.Run((CollapsingReelGameResult)longer.Execute(state, user), 6, 5, 4);
+            }
         }
 
         [Fact]

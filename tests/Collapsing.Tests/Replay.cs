@@ -12,8 +12,8 @@ namespace Collapsing.Tests
     public static class Replay
     {
         /// <summary>
-        /// Returns the board left at the end. Checks that each step's winners match, that no
-        /// other group of at least length cells matches, and that the queues are used up.
+        /// Returns the board left at the end. Checks that each step's winners match and are joined,
+        /// that no other group of at least length cells matches, and that the queues are used up.
         /// seeOperation sees each operation with the board as its step began.
         /// </summary>
         public static SymbolConfig[,] Run(CollapsingReelGameResult result, int width, int height, int length,
@@ -50,8 +50,10 @@ namespace Collapsing.Tests
                     }
 
                     var blasted = (operation.Result as BombGridOperationResult)?.BlastedPoints.ToPoints() ?? new List<Point>();
-                    var matched = operation.WinningSymbols.Except(blasted).Select(p => board[p.X, p.Y]).ToList();
+                    var matchedCells = operation.WinningSymbols.Except(blasted).ToList();
+                    var matched = matchedCells.Select(p => board[p.X, p.Y]).ToList();
                     Assert.True(matched.All(a => matched.All(b => a.Matches(b))), "winning cells do not match: " + operation);
+                    Assert.True(Joined(matchedCells), "winning cells are not joined: " + operation);
                 }
 
                 for (var x = 0; x < width; x++)
@@ -68,6 +70,28 @@ namespace Collapsing.Tests
 
             Assert.All(queues, Assert.Empty);
             return board;
+        }
+
+        /// <summary>
+        /// True when the cells form one group, each reached from the first through neighbours.
+        /// </summary>
+        private static bool Joined(List<Point> cells)
+        {
+            var group = new HashSet<Point> {cells[0]};
+            var open = new Stack<Point>(group);
+            while (open.Count > 0)
+            {
+                var p = open.Pop();
+                foreach (var n in cells.Where(c => System.Math.Abs(c.X - p.X) + System.Math.Abs(c.Y - p.Y) == 1))
+                {
+                    if (group.Add(n))
+                    {
+                        open.Push(n);
+                    }
+                }
+            }
+
+            return group.Count == cells.Count;
         }
 
         /// <summary>
