@@ -101,9 +101,9 @@ namespace Collapsing
 
            
 
-                Patterns.Add("SmallT", FromArray(new int[,] {{2, 2, 2},
+                Patterns.Add("SmallT", FromArray(new int[,] {{0, 2, 0},
                                                              {2, 1, 2},
-                                                             {2, 2, 2}}));
+                                                             {0, 2, 0}}));
 
                 Patterns.Add("FullT", GenerateFullTGridPattern(width, height));
 

@@ -16,7 +16,7 @@ namespace Collapsing.Tests
             {
                 Name = "BombMatch", Length = 3, CascadeLength = 1, SpecialSymbol = "Bomb", Weight = 2, ResourceGrant = Spins.Credits(),
             });
-            config.WeightedSymbols.Add(new WeightedSymbolConfig("Bomb", 1, true, 0, true, false) {PatternType = "SmallSquare"});
+            config.WeightedSymbols.Add(new WeightedSymbolConfig("Bomb", 1, true, 0, true, false) {PatternType = "SmallT"});
             var result = Spins.SpinUntil(Spins.Game(config), new MachineState(), r => Spins.Operations(r).Any(o => o.Operation is WildBombMatchNGridOperation));
 
             var bomb = (BombGridOperationResult)Spins.Operations(result).First(o => o.Operation is WildBombMatchNGridOperation).Result;
@@ -24,6 +24,8 @@ namespace Collapsing.Tests
             Assert.Equal(2, bomb.FusePoints.Count);
             Assert.NotEmpty(bomb.BlastedPoints);
             Assert.Subset(new HashSet<Point>(bomb.GridPoints.ToPoints()), new HashSet<Point>(bomb.BlastedPoints.ToPoints()));
+            var bombs = new[] {bomb.BombPoint, bomb.BlastedPoints.Last()};
+            Assert.All(bomb.BlastedPoints, p => Assert.Contains(bombs, b => Math.Abs(p.X - b.X) + Math.Abs(p.Y - b.Y) <= 1));
             Assert.Empty(Replay.MatchedCells(Replay.Run(result, 6, 5, 3), 3));
 
             config.GridOperations[1].SpecialSymbol = "Nothing";
