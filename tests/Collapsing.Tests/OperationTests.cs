@@ -84,7 +84,8 @@ namespace Collapsing.Tests
         public void Cell_buffs_are_placed_on_the_pattern_carried_between_spins_and_expire()
         {
             var buffs = new CellBuffOperationConfig {Name = "Buff", Length = 3, Weight = 1, BuffSpins = 3, ResourceGrant = Spins.Credits()};
-            var game = Spins.Game(Spins.Config(15, Spins.Match(), buffs));
+            var limiter = new Spins.Limiter(false);
+            var game = Spins.Game(Spins.Config(15, Spins.Match(), buffs), limiter);
             var state = new MachineState();
 
             var result = Spins.SpinUntil(game, state, r => Spins.Operations(r).Any(o => o.Operation is CellBuffGridOperation));
@@ -98,6 +99,7 @@ namespace Collapsing.Tests
             var user = new User {Credits = 10};
             Assert.Empty(((CollapsingReelGameResult)game.Execute(state, user)).ExpiredBuffs);
             Assert.Equal(buffed, state.Buffs.Buffs.Select(b => b.Position));
+            limiter.Stop = true;
             var expired = ((CollapsingReelGameResult)game.Execute(state, user)).ExpiredBuffs;
             Assert.Equal(buffed, expired.Select(b => b.Position));
             Assert.Empty(state.Buffs.Buffs);

@@ -104,12 +104,12 @@ namespace Collapsing.Tests
 
         public class Limiter : IGridOperationLimiter
         {
-            private readonly bool stop;
-
             public Limiter(bool stop)
             {
-                this.stop = stop;
+                Stop = stop;
             }
+
+            public bool Stop { get; set; }
 
             public int Starts { get; private set; }
 
@@ -120,7 +120,7 @@ namespace Collapsing.Tests
 
             public bool ShouldStop(GridOperationNode node, Grid grid)
             {
-                return stop;
+                return Stop;
             }
         }
     }
