@@ -286,7 +286,7 @@ namespace Collapsing
                     points.Add(new Point(0, 0));
                     o.Pattern = GridPattern.FromPoints(points);
                 }
-                return new CellBuffGridOperation(config as CellBuffOperationConfig);
+                return new CellBuffGridOperation(o);
             }
 
             if (config is TransformConfig)
@@ -395,7 +395,6 @@ namespace Collapsing
             var minPay = payout.MinMultiplier;
             var maxNegative = -maxPay;
 
-            var orderedGridOperations = OperationBank;
             var seedNode = new GridOperationNode(PayoutScalar, OperationLimiter, Rand)
             {
                 Grid = DefaultGrid.Clone(false)
@@ -408,7 +407,7 @@ namespace Collapsing
             List<GridOperationNode> finalResultSet = new List<GridOperationNode>();
             //Executes our iterative depth search with history. Pass in new node.
 
-            if (!TraverseNodes(state, finalResultSet, seedNode, minPay, maxNegative, orderedGridOperations))
+            if (!TraverseNodes(state, finalResultSet, seedNode, minPay, maxNegative, OperationBank))
             {
 
                 //Dead spin, Failover
@@ -434,12 +433,7 @@ namespace Collapsing
                 return false;
             }
 
-            bool successfulSpin = NewSequenceLoop(state, nodeStack, out symbolQueue);
-            if (successfulSpin)
-            {
-                return true;
-            }
-            return false;
+            return NewSequenceLoop(state, nodeStack, out symbolQueue);
         }
 
         private bool NewSequenceLoop(MachineState state, List<GridOperationNode> nodeStack, out SymbolQueue symbolQueue)

@@ -178,8 +178,7 @@ namespace Collapsing
 
         protected WeightedSymbolConfig SelectSymbolConfigForMatchOperation()
         {
-            System.Func<WeightedSymbolConfig, int> selector = (s) => s.Weight;
-            var table = new WeightedTable<WeightedSymbolConfig>(selector,
+            var table = new WeightedTable<WeightedSymbolConfig>((s) => s.Weight,
                 WeightedSymbols.Where((s) => s.Wild == false && s.IsSpecial == false));
             return table.Select(Rand.NextInt() % table.Sum);
         }
@@ -199,8 +198,7 @@ namespace Collapsing
 
             while (availableStartingCells.Count > 0)
             {
-                System.Func<Symbol, int> f=c => c.Y + 1;
-                var table = new WeightedTable<Symbol>(f,
+                var table = new WeightedTable<Symbol>(c => c.Y + 1,
                     availableStartingCells);
                 var current = table.Select(Rand.NextInt() % table.Sum);
                 availableStartingCells.Remove(current);

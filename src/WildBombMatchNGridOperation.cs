@@ -36,17 +36,14 @@ namespace Collapsing
             }
 
             WeightedSymbolConfig selectedSymbolConfig = SelectSymbolConfigForMatchOperation();
-            Symbol startingSymbol = null;
-            List<Symbol> selectedSymbols = null;
-            if (!TryGetMatchingSymbols(grid, selectedSymbolConfig, out startingSymbol, out selectedSymbols))
+            if (!TryGetMatchingSymbols(grid, selectedSymbolConfig, out var startingSymbol, out var selectedSymbols))
             {
                 return false;
             }
 
             // The starting cell becomes the first bomb, so only the remaining matched cells are
             // fuses.
-            List<Symbol> fuseSymbols = new List<Symbol>();
-            fuseSymbols = selectedSymbols.ToList();
+            List<Symbol> fuseSymbols = selectedSymbols.ToList();
             fuseSymbols.Remove(startingSymbol);
 
             // Only empty cells outside the matched set can be blasted, so matched cells never
@@ -146,8 +143,7 @@ namespace Collapsing
         /// </summary>
         public override int SymbolsAffectedCount()
         {
-            int bombAffected = BombSymbolConfig.GetPattern().Positions.Count;
-            return bombAffected;
+            return BombSymbolConfig.GetPattern().Positions.Count;
         }
 
         /// <summary>
