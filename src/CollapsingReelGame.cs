@@ -201,7 +201,7 @@ namespace Collapsing
                     return null;
                 }
 
-                Queue<Queue<GridOperationWithResults>> symbolQueue = new Queue<Queue<GridOperationWithResults>>();
+                Queue<Queue<GridOperationWithResults>> operationGraph = new Queue<Queue<GridOperationWithResults>>();
                 foreach (var node in nodeStack)
                 {
                     var nodeQueue = new Queue<GridOperationWithResults>();
@@ -231,7 +231,7 @@ namespace Collapsing
                         op.PayoutScalarState = node.ScalarState;
                         nodeQueue.Enqueue(op);
                     }
-                    symbolQueue.Enqueue(nodeQueue);
+                    operationGraph.Enqueue(nodeQueue);
                 }
 
                 CollapsingLogger.Log(nodeStack.Last().SymbolColumns.Print());
@@ -247,7 +247,7 @@ namespace Collapsing
 
 
                 result.ColumnSymbolQueue = junkQueues.ColumnalSymbolQueue;
-                result.OperationGraphResults = symbolQueue;
+                result.OperationGraphResults = operationGraph;
                 result.GameName = Config.Name;
                 // Buffs left on the final grid carry into the next spin. Their ticking and expiry
                 // happens here, once per spin.

@@ -77,14 +77,14 @@ namespace Collapsing {
 
             // Candidates must match the start symbol, must not be dirty in any winning cell, and
             // must not be special.
-            WeightedTable<WeightedSymbolConfig> offsets = new WeightedTable<WeightedSymbolConfig>(s => s.Weight, possibleSymbols);
+            WeightedTable<WeightedSymbolConfig> possibleSymbolTable = new WeightedTable<WeightedSymbolConfig>(s => s.Weight, possibleSymbols);
             // With no candidate weight there is nothing to become, so the grid is left untouched.
-            if (offsets.Sum == 0) {
+            if (possibleSymbolTable.Sum == 0) {
                 return false;
             }
 
             // The draw uses a value below Sum, so it stays inside the table.
-            WeightedSymbolConfig transformsInto = offsets.Select(Rand.NextInt() % offsets.Sum);
+            WeightedSymbolConfig transformsInto = possibleSymbolTable.Select(Rand.NextInt() % possibleSymbolTable.Sum);
             // The old config is kept because the blast pattern belongs to the symbol before the
             // transform.
             SymbolConfig oldConfig = selectedStartingSymbol.CurrentSymbolConfig;
@@ -100,7 +100,7 @@ namespace Collapsing {
             // applies.
             selectedStartingSymbol.TransformHistory.Clear();
 
-            BombGridOperationResult bigResult = new BombGridOperationResult();
+            BombGridOperationResult bombResult = new BombGridOperationResult();
 
             List<Symbol> blastedSymbols = null;
             // Blasted cells join the winners before payout, so they are paid and marked as well.
@@ -111,16 +111,16 @@ namespace Collapsing {
                 MarkBlastedSymbols(grid, blastedSymbols);
             }
 
-            PopulatePayoutResult(bigResult, scalar, grid, winningSymbols);
+            PopulatePayoutResult(bombResult, scalar, grid, winningSymbols);
 
             // Point lists are filtered from GridPoints, so they only include points present in the
             // payout result.
-            if (blastedSymbols != null) bigResult.BlastedPoints = bigResult.GridPoints.Where(p => blastedSymbols.FirstOrDefault(s => s.X == p.X && s.Y == p.Y) != null).ToList();
+            if (blastedSymbols != null) bombResult.BlastedPoints = bombResult.GridPoints.Where(p => blastedSymbols.FirstOrDefault(s => s.X == p.X && s.Y == p.Y) != null).ToList();
 
-            bigResult.FusePoints = bigResult.GridPoints.Where(p => fuseSymbols.FirstOrDefault(s => s.X == p.X && s.Y == p.Y) != null).ToList();
-            bigResult.BombPoint = bigResult.GridPoints.FirstOrDefault(p => p.X == selectedStartingSymbol.X && p.Y == selectedStartingSymbol.Y);
+            bombResult.FusePoints = bombResult.GridPoints.Where(p => fuseSymbols.FirstOrDefault(s => s.X == p.X && s.Y == p.Y) != null).ToList();
+            bombResult.BombPoint = bombResult.GridPoints.FirstOrDefault(p => p.X == selectedStartingSymbol.X && p.Y == selectedStartingSymbol.Y);
 
-            result = bigResult;
+            result = bombResult;
             return true;
         }
 

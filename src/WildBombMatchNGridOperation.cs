@@ -54,7 +54,7 @@ namespace Collapsing
             // Each pass turns one reachable blast cell into a further bomb and adds that bomb's
             // own pattern to the reach. If the reach runs dry before CascadeLength bombs, the
             // attempt fails.
-            for (int i_Operation = 0; i_Operation < Config.CascadeLength; i_Operation++)
+            for (int i = 0; i < Config.CascadeLength; i++)
             {
                 if (BlastableBombSymbols.Count == 0) //no symbols to blast
                 {
