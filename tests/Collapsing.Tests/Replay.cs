@@ -77,21 +77,29 @@ namespace Collapsing.Tests
         /// </summary>
         private static bool Joined(List<Point> cells)
         {
-            var group = new HashSet<Point> {cells[0]};
+            return Group(cells[0], cells.Contains).Count == cells.Count;
+        }
+
+        /// <summary>
+        /// The cells reached from start through neighbours that joins accepts.
+        /// </summary>
+        private static HashSet<Point> Group(Point start, System.Func<Point, bool> joins)
+        {
+            var group = new HashSet<Point> {start};
             var open = new Stack<Point>(group);
             while (open.Count > 0)
             {
                 var p = open.Pop();
-                foreach (var n in cells.Where(c => System.Math.Abs(c.X - p.X) + System.Math.Abs(c.Y - p.Y) == 1))
+                foreach (var n in new[] {new Point(p.X + 1, p.Y), new Point(p.X - 1, p.Y), new Point(p.X, p.Y + 1), new Point(p.X, p.Y - 1)})
                 {
-                    if (group.Add(n))
+                    if (joins(n) && group.Add(n))
                     {
                         open.Push(n);
                     }
                 }
             }
 
-            return group.Count == cells.Count;
+            return group;
         }
 
         /// <summary>
@@ -109,20 +117,8 @@ namespace Collapsing.Tests
                         continue;
                     }
 
-                    var group = new HashSet<Point> {new Point(x, y)};
-                    var open = new Stack<Point>(group);
-                    while (open.Count > 0)
-                    {
-                        var p = open.Pop();
-                        foreach (var n in new[] {new Point(p.X + 1, p.Y), new Point(p.X - 1, p.Y), new Point(p.X, p.Y + 1), new Point(p.X, p.Y - 1)})
-                        {
-                            if (n.X >= 0 && n.Y >= 0 && n.X < board.GetLength(0) && n.Y < board.GetLength(1) &&
-                                board[x, y].Matches(board[n.X, n.Y]) && group.Add(n))
-                            {
-                                open.Push(n);
-                            }
-                        }
-                    }
+                    var group = Group(new Point(x, y), n => n.X >= 0 && n.Y >= 0 && n.X < board.GetLength(0) && n.Y < board.GetLength(1) &&
+                        board[x, y].Matches(board[n.X, n.Y]));
 
                     if (group.Count >= length)
                     {
